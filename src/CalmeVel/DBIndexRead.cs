@@ -53,6 +53,23 @@ namespace CalmeVel
             Disposed = true;
         }
 
+        /// <summary>
+        /// Reads the header record at the start of the index. Entry sizes are in bits (8, 12 or
+        /// 16); a secondary size of 0 means the index has no secondary part.
+        /// </summary>
+        private unsafe void ProcessIndexHeader(byte[] Index)
+        {
+            fixed (byte* p = Index)
+            {
+                TIndexHeaderRecord* Header = (TIndexHeaderRecord*)p;
+                FIndexTokenType = (TIndexTokenType)Header->IndexTokenType;
+                IndexEntrySizePrimary = Header->IndexEntrySizePrimary;
+                IndexEntrySizeSecondary = Header->IndexEntrySizeSecondary;
+                IndexBlockSize = Common.ToInt32(Header->IndexBlockSize);
+                IndexSize = Common.ToInt32(Header->IndexSize);
+            }
+        }
+
         public static void FreeAndNull(ref DBIndexRead Object)
         {
             if (Object != null)
@@ -72,6 +89,40 @@ namespace CalmeVel
             int LocalIndexBlockNumber = Index / IndexEntriesPerBlock + 1;
             IndexOffsetValue = Index % IndexEntriesPerBlock;
             return (LocalIndexBlockNumber * IndexBlockSize);
+        }
+
+        /// <summary>
+        /// Each block holds a primary part, an Int32 base offset and then 32 entries of
+        /// IndexEntrySizePrimary bits, followed by the secondary part laid out the same way.
+        /// EntryOffset is the entry size of the part before (0 for the primary). The result is the
+        /// part's base plus the sizes of the entries before the slot; Size is the entry's own.
+        /// </summary>
+        private unsafe int IndexOffset(int Index, int EntrySize, int EntryOffset, out int Size)
+        {
+            int Slot;
+            int Part = IndexOffset(Index, out Slot);
+            if (EntryOffset != 0)
+            {
+                Part = Part + IndexBit32Size + EntryOffset * IndexEntriesPerBlock / BitsPerByte;
+            }
+            fixed (byte* p = DBIndex)
+            {
+                byte* Entries = p + Part + IndexBit32Size;
+                int Offset;
+                switch (EntrySize)
+                {
+                    case 8:
+                        Offset = SumIndex08(Slot, Entries, out Size);
+                        break;
+                    case 12:
+                        Offset = SumIndex12(Slot, Entries, out Size);
+                        break;
+                    default:
+                        Offset = SumIndex16(Slot, Entries, out Size);
+                        break;
+                }
+                return Common.ToInt32(p + Part) + Offset;
+            }
         }
 
         public int IndexOffsetPrimary(int Index, out int Size)

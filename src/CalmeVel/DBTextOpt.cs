@@ -276,6 +276,52 @@ namespace CalmeVel
             Disposed = true;
 		}
 
+		private void ConvertDataStructureToCS(byte[] CopiedBytes)
+		{
+            ConvertDataStructure(CopiedBytes, HotTokenSize);
+		}
+
+		private void ConvertDataStructureToCSU(byte[] CopiedBytes)
+		{
+            ConvertDataStructure(CopiedBytes, HotTokenSizeU);
+		}
+
+		/// <summary>
+		/// Fills Key, CaseTable and Words from a cache file laid out as TTextOpt (TokenSize 10,
+		/// 8-bit strings) or TTextOptU (TokenSize 19, UTF-16 strings): Count at 0, the keys at 4,
+		/// the case bytes after them, then the strings, all little-endian. With Count 0 the
+		/// tables stay null.
+		/// </summary>
+		private unsafe void ConvertDataStructure(byte[] CopiedBytes, int TokenSize)
+		{
+            fixed (byte* p = CopiedBytes)
+            {
+                int Count = Common.ToInt32(p);
+                if (Count > 0)
+                {
+                    byte* Keys = p + sizeof(int);
+                    byte* CaseTables = Keys + ArrayMembers * sizeof(int);
+                    byte* Strings = CaseTables + ArrayMembers;
+                    Key = new int[Count];
+                    CaseTable = new bool[Count];
+                    Words = new string[Count];
+                    for (int I = 0; I < Count; I++)
+                    {
+                        Key[I] = Common.ToInt32(Keys + I * sizeof(int));
+                        CaseTable[I] = CaseTables[I] != 0;
+                        if (TokenSize == HotTokenSize)
+                        {
+                            Words[I] = Common.PascalStringToString(Strings + I * TokenSize);
+                        }
+                        else
+                        {
+                            Words[I] = Common.PascalUnicodeStringToString(Strings + I * TokenSize);
+                        }
+                    }
+                }
+            }
+		}
+
 		private void InitializeDataStructures()
 		{
 			Key = null;
@@ -326,9 +372,21 @@ namespace CalmeVel
 			return Index;
 		}
 
+		/// <summary>
+		/// The word whose key is TokenID, with its case flag; null and false when there is none.
+		/// </summary>
 		public string LookupTokenIdInTextOptCache (int TokenID, out bool Case)
 		{
             Case = false;
+            if (Key != null)
+            {
+                int Index = Array.IndexOf(Key, TokenID);
+                if (Index >= 0)
+                {
+                    Case = CaseTable[Index];
+                    return Words[Index];
+                }
+            }
             return null;
 		}
                         
