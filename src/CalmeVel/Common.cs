@@ -1217,12 +1217,9 @@ namespace CalmeVel
             }
 
             // A NoteDisplayEOL ends the search, so tokens are never taken from past the first
-            // display line. Otherwise the extra ++n also skips the character after the separator,
-            // so with "a,,b" the second comma is never seen as a separator.
+            // display line.
             if (S[n] == NoteDisplayEOL)
               return 0;
-            else
-              ++n;
             break;
 
           case DoubleQuote:
@@ -1305,8 +1302,6 @@ namespace CalmeVel
 
             if (SB[n] == NoteDisplayEOL)
               return 0;
-            else
-              ++n;
             break;
 
           case DoubleQuote:
@@ -1395,9 +1390,8 @@ namespace CalmeVel
     {
       int n = Start;
       
-      // The bound is inclusive, so SB[Start + Length] is also read. If the whole range is
-      // whitespace, Start is returned.
-      for (int k = Start; k <= Start + Length; k++)
+      // If the whole range is whitespace, Start is returned.
+      for (int k = Start; k < Start + Length; k++)
       {
         if (!Char.IsWhiteSpace(SB[k]))
         {

@@ -86,6 +86,7 @@ namespace CalmeVel {
     static string _MapModuleAbr;
     static StringBuilder _ModuleAbr1  = new StringBuilder(ItemSize);
     static StringBuilder _ModuleAbr2 = new StringBuilder(ItemSize);
+    static StringBuilder _ModuleAbrLower = new StringBuilder(ItemSize);
 
     public static TModuleCode _ModuleCode {
       get {
@@ -198,6 +199,7 @@ namespace CalmeVel {
       }
       ProcessDirectories(Paths);
       DeleteUncheckedBibleIniEntries();
+      SaveBibleIniInStringFormat();
       SetMapModuleAbr();
       InProcess = false;
     }
@@ -279,7 +281,11 @@ namespace CalmeVel {
       return Found;
     }
     public static Boolean FindModuleAbr(StringBuilder ModuleAbr) {
-      return false;
+      // ModulesInternal holds the abbreviations in local lower case, so a lower-cased copy is looked
+      // up, and the caller's builder is left as it is.
+      Common.Assign(_ModuleAbrLower, ModuleAbr);
+      DBFontsMap.ToLocalLower(_ModuleAbrLower);
+      return SetBibleIniIndex(Common.LookupWord(_ModuleAbrLower, ModulesInternal));
     }
 
     /// <summary>
@@ -339,6 +345,7 @@ namespace CalmeVel {
       return Index;
     }
     static void GetBibleIniItem(TBibleIni Item, StringBuilder SB) {
+      Common.Token(BibleIni[BibleIniIndex], (Int32)Item, SB);
     }
     public static Int32 GetModuleIndex(string ModuleAbr) {
       FindModuleAbr(ModuleAbr);

@@ -404,7 +404,7 @@ namespace CalmeVel
         public static char MapAnsiToAsciiForSwitchStatement(char c)
         {
             char ReturnChar = c;
-            if (c > 65535)
+            if (c > 127)
             {
                 for (int Loop = AnsiChars.GetLowerBound(0); Loop <= AnsiChars.GetUpperBound(0); Loop++)
                 {
