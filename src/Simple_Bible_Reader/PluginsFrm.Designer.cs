@@ -110,6 +110,7 @@ namespace Simple_Bible_Reader
             // 
             this.enablePluginToolStripMenuItem.Name = "enablePluginToolStripMenuItem";
             resources.ApplyResources(this.enablePluginToolStripMenuItem, "enablePluginToolStripMenuItem");
+            this.enablePluginToolStripMenuItem.Click += new System.EventHandler(this.enablePluginToolStripMenuItem_Click);
             // 
             // deletePluginToolStripMenuItem
             // 

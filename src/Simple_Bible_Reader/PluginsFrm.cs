@@ -41,6 +41,13 @@ namespace Simple_Bible_Reader
                 this.dgvPlugins.Rows.Remove(this.dgvPlugins.CurrentRow);
         }
 
+        private void enablePluginToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            // Ticks the current row's active cell; the new-row placeholder is excluded as in delete.
+            if (this.dgvPlugins.CurrentRow != null && !this.dgvPlugins.CurrentRow.IsNewRow)
+                this.dgvPlugins.CurrentRow.Cells[0].Value = true;
+        }
+
         private void dgvPlugins_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
             // Index 2 is the browse column; this relies on the column order active, path, browse,
@@ -61,9 +68,9 @@ namespace Simple_Bible_Reader
             GlobalMemory.getInstance().PluginsList.Clear();
             for (int i = 0; i < this.dgvPlugins.Rows.Count; i++)
             {
-                // The active column stores the strings "true" and "false", so only ticked rows
-                // match; rows never ticked hold null and are skipped.
-                if ((string)this.dgvPlugins.Rows[i].Cells[0].Value == "true")
+                // A ticked cell holds the column's TrueValue "true", or the bool true (as Mono's
+                // grid stores it), so both match; rows never ticked hold null and are skipped.
+                if (string.Equals(Convert.ToString(this.dgvPlugins.Rows[i].Cells[0].Value), "true", StringComparison.OrdinalIgnoreCase))
                     GlobalMemory.getInstance().PluginsList.Add((string)this.dgvPlugins.Rows[i].Cells[1].Value);
             }
         }
