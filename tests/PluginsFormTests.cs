@@ -35,7 +35,8 @@ namespace Tests
             WhenModal(() =>
             {
                 AppDomain.CurrentDomain.SetData("Shown", SimpleBibleReader.getInstance().Visible);
-                AppDomain.CurrentDomain.SetData("Kept", OpenDialog() == OpenDialog());
+                PluginsFrm First = OpenDialog();
+                AppDomain.CurrentDomain.SetData("Kept", First != null && First == OpenDialog());
                 Application.ExitThread();
             });
             typeof(SimpleBibleReader).Assembly.EntryPoint.Invoke(null, null);
