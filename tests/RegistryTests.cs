@@ -9,17 +9,22 @@ namespace Tests
     public class RegistryTests
     {
         [Fact]
-        public void Constructor_ListsEveryModuleSortedWithItsVersionAndDropsAGoneOne()
+        public void Constructor_ListsEveryModuleSortedOnceKeepsItsIniEntryAndDropsAGoneOne()
         {
             string Dir = Modules.Folder();
-            File.WriteAllText(Path.Combine(Dir, "Bible.Ini"), "1 OLD 10 \"Old Version\" " + Path.Combine(Dir, "OLD") + " True\n");
-            DBConfiguration.Constructor(new[] { Dir });
+            File.WriteAllText(Path.Combine(Dir, "Bible.Ini"), "1 KJV 10 \"Authorized Version\" " + Path.Combine(Dir, "KJV") + " True\n"
+                + "1 OLD 10 \"Old Version\" " + Path.Combine(Dir, "OLD") + " True\n");
+            // A second search path: its "kjv" is listed already, "KJVA" only starts like it.
+            string Dir2 = Dir + "-2";
+            Modules.Write(Dir2, "kjv", true, Modules.Bible);
+            Modules.Write(Dir2, "KJVA", true, Modules.Bible);
+            DBConfiguration.Constructor(new[] { Dir, Dir2 });
 
-            Assert.Equal(new[] { "DICT", "GRK", "HEB", "KJV", "MAPS", "NTS", "TPC", "XREF" }, DBConfiguration.ModulesExternal);
-            Assert.Equal(8, DBConfiguration.ModuleCount);
+            Assert.Equal(new[] { "DICT", "GRK", "HEB", "KJV", "KJVA", "MAPS", "NTS", "TPC", "XREF" }, DBConfiguration.ModulesExternal);
+            Assert.Equal(9, DBConfiguration.ModuleCount);
             Assert.False(DBConfiguration.FindModuleAbr("OLD"));
             Assert.True(DBConfiguration.FindModuleAbr("kjv"));
-            Assert.Equal(new object[] { "KJV", "King James Version", TModuleCode.mcBible, TNoteType.Vsn, true, Path.Combine(Dir, "KJV") },
+            Assert.Equal(new object[] { "KJV", "Authorized Version", TModuleCode.mcBible, TNoteType.Vsn, true, Path.Combine(Dir, "KJV") },
                 new object[] { DBConfiguration.ModuleAbr, DBConfiguration.ModuleTitle, DBConfiguration.ModuleCode, DBConfiguration.ModuleNoteType, DBConfiguration.ModuleBinary, DBConfiguration.ModulePath });
             // A text module is listed without the "00" of its folder.
             Assert.True(DBConfiguration.FindModuleAbr("Nts"));
@@ -88,13 +93,17 @@ namespace Tests
             Assert.Null(DBConfiguration.DatabaseForHandle(DBConfiguration.GetModuleIndex("HEB") + 8000, false));
             Assert.Throws<Exception>(() => DBConfiguration.HandleToIndex(9000));
 
+            // Asked again after its database is dropped, or after all are closed, a module opens anew.
+            Assert.Same(DB, DBConfiguration.GetDatabaseForModule("KJV"));
             DBConfiguration.FreeAndNullDatabase("KJV");
-            Database Reopened = DBConfiguration.GetDatabaseForModule(new StringBuilder("KJV"));
+            Database Reopened = DBConfiguration.GetDatabaseForModule("KJV");
             Assert.NotSame(DB, Reopened);
+            Assert.True(DBConfiguration.IsValidDatabaseClass(ref Reopened));
             Assert.Equal(1, Reopened.UserCount);
             DBConfiguration.CloseAllOpenDatabases();
             Assert.False(DBConfiguration.IsValidDatabaseClass(ref Reopened));
             Assert.Null(Reopened);
+            Assert.Equal(25, DBConfiguration.GetDatabaseForModule("KJV").LastVerseInChapter(1, 2));
         }
     }
 }

@@ -152,11 +152,13 @@ namespace CalmeVel {
           Database.Close(ref Databases[I]);
         }
       }
+      _DB = null;
     }
 
     public static void FreeAndNullDatabase(string ModuleAbr) {
       if (FindModuleAbr(ModuleAbr)) {
         ModuleDatabase = null;
+        _DB = null;
       } else {
         Debug.SignalError("DBConfiguration.FreeAndNullDatabase module not found: ", ModuleAbr);
       }
@@ -289,11 +291,10 @@ namespace CalmeVel {
     }
 
     /// <summary>
-    /// This is a binary search over BibleIni, so the list must be sorted by abbreviation. Only the
-    /// first token of each entry, up to the first space, is compared.
+    /// This is a binary search over BibleIni, so the list must be sorted by abbreviation. Each
+    /// entry's whole abbreviation is compared without case, in the order SortBibleIni sorts by.
     /// </summary>
     private static bool _FindModuleAbr(StringBuilder ModuleAbr) {
-      int J = 0;
       int L = 0;
       int U = BibleIni.Count - 1;
       int I = -1;
@@ -302,21 +303,21 @@ namespace CalmeVel {
         // one-entry list skips the loop, with L = U = 0.
         while ((U - L) > 1) {
           I = (U + L) / 2;
-          J = Common.Pos(' ', BibleIni[I]);
-          if (Common.CompareModuleAbr(BibleIni[I], 0, J, ModuleAbr) > 0) {
+          SetBibleIniIndex(I); ModuleAbrGet(_ModuleAbr1);
+          if (Common.CompareText(_ModuleAbr1, ModuleAbr) > 0) {
             U = I; //search lower half
           }
           else {
             L = I; //search upper half
           }
         }
-        J = Common.Pos(' ', BibleIni[L]);
-        if (Common.CompareModuleAbr(BibleIni[L], 0, J, ModuleAbr) == 0) {
+        SetBibleIniIndex(L); ModuleAbrGet(_ModuleAbr1);
+        if (Common.CompareText(_ModuleAbr1, ModuleAbr) == 0) {
           I = L;
         }
         else {
-          J = Common.Pos(' ', BibleIni[U]);
-          if (Common.CompareModuleAbr(BibleIni[U], 0, J, ModuleAbr) == 0) {
+          SetBibleIniIndex(U); ModuleAbrGet(_ModuleAbr1);
+          if (Common.CompareText(_ModuleAbr1, ModuleAbr) == 0) {
             I = U;
           }
           else {
