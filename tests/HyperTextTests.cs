@@ -17,9 +17,9 @@ namespace Tests
             return DBConfiguration.GetDatabaseForModule(new StringBuilder("KJV"));
         }
 
-        static int[] VerseList(string Text, Database DB, int DefaultVerse = 0)
+        static int[] VerseList(string Text, Database DB, int DefaultVerse = 0, int Size = 128)
         {
-            int[] Verses = new int[128];
+            int[] Verses = new int[Size];
             if (!DBHyperText.VerseList(new StringBuilder(Text), ref DefaultVerse, ref DB, ref Verses))
                 return null;
             return Verses.Skip(1).Take(Verses[0]).ToArray();
@@ -30,6 +30,8 @@ namespace Tests
         {
             Database DB = Bible();
             Assert.Equal(new[] { 3, 4, 5 }, VerseList("Gen 1:3-5", DB));
+            // A list that is full grows for a range's start too.
+            Assert.Equal(new[] { 3, 4, 5 }, VerseList("Gen 1:3-5", DB, 0, 1));
             Assert.Equal(new[] { 103 }, VerseList("Exod 2.1", DB));
             // A lone number is a whole chapter, but a verse in a book of one chapter.
             Assert.Equal(Enumerable.Range(32, 25), VerseList("Gen 2", DB));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using CalmeVel;
 using Xunit;
 
@@ -104,6 +105,14 @@ namespace Tests
             Assert.False(DBConfiguration.IsValidDatabaseClass(ref Reopened));
             Assert.Null(Reopened);
             Assert.Equal(25, DBConfiguration.GetDatabaseForModule("KJV").LastVerseInChapter(1, 2));
+
+            // With databases open, an open that keeps failing ends in an error instead of retrying.
+            DBConfiguration.GetDatabaseForModule("NTS");
+            Assert.True(Task.Run(() =>
+            {
+                Assert.Throws<Exception>(() => DBConfiguration.GetDatabaseForModule("NONE"));
+                Assert.Throws<Exception>(() => DBConfiguration.GetDatabaseForModule("NONE"));
+            }).Wait(10000));
         }
     }
 }

@@ -61,6 +61,8 @@ namespace Tests
             Assert.Equal("x “quoted” — dash – and \uFF49 code … ‘a’ ｔitalicｔ", DBTextOpt.ConvertToWindowsToken("x ``quoted'' -- dash - and \\= code ... `a' [italic]", TNoteType.Vsn));
             // Italics are marked for Bible text only; position 1 is never changed.
             Assert.Equal("a-[b]", DBTextOpt.ConvertToWindowsToken("a-[b]", TNoteType.Nts));
+            // A footnote marker in position 0 grows, and position 1 is still given back.
+            Assert.Equal("\uFF56{ab}\uFF56", DBTextOpt.ConvertToWindowsToken("{ab}", TNoteType.Nts));
             Assert.Equal("\uFF47b\\xc\\", DBTextOpt.BTFormatCodes(new StringBuilder("\\&b\\xc\\")).ToString());
         }
 

@@ -12,7 +12,7 @@ namespace CalmeVel
   {
     private const char EqualSign = '=';
     private const char CR = '\r';
-    private const char LF = '\u000C';
+    private const char LF = '\n';
     private const char DoubleQuote = '"';
     private const char Blank = ' ';
     private const char Comma = ',';
@@ -787,13 +787,12 @@ namespace CalmeVel
 
       if (S.Length > 0)
       {
-        // A first-character scan finds the earliest candidate. LimitIndex counts Length from that
-        // candidate, not from the caller's Start, so the window can move forward.
+        // A first-character scan finds the earliest candidate. LimitIndex counts Length from the
+        // caller's Start, so a match must lie wholly inside the range.
+        int LimitIndex = Math.Min(SB.Length, Start + Length);
         Start = Pos(S[0], SB, Start, Length);
         if (Start >= 0)
         {
-          int LimitIndex = Math.Min(SB.Length, Start + Length);
-
           while (Start + S.Length <= LimitIndex)
           {
             // Better to optimize when comparing two strings. This only compares
@@ -855,11 +854,10 @@ namespace CalmeVel
 
       if (SB1.Length > 0)
       {
+        int LimitIndex = Math.Min(SB2.Length, Start + Length);
         Start = Pos(SB1[0], SB2, Start, Length);
         if (Start >= 0)
         {
-          int LimitIndex = Math.Min(SB2.Length, Start + Length);
-
           while (Start + SB1.Length <= LimitIndex)
           {
             // Better to optimize when comparing two strings. This only compares
@@ -1194,7 +1192,7 @@ namespace CalmeVel
       out int TokenStart
     )
     {
-      // Splits S into tokens separated by CR, the LF constant, blank, comma or NoteDisplayEOL; a
+      // Splits S into tokens separated by CR, LF, blank, comma or NoteDisplayEOL; a
       // double-quoted run is one token without its quotes. Returns the length of token TokenId
       // (0-based) and sets TokenStart to its offset, or returns 0 with TokenStart -1 when there is
       // no such token.

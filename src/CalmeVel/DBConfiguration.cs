@@ -366,24 +366,25 @@ namespace CalmeVel {
         }
       }
       Boolean ACloseDatabaseAttempt = false;
-      // This loop retries the open. When more than one database is open and the open fails, the
-      // least used database is closed once, memory is collected, and the loop tries again.
+      // This loop retries the open. When a database is open and the open fails, the least used
+      // database is closed once, memory is collected, and the loop tries again; when it fails
+      // again, the error below is signalled.
       while (_DB == null) {
         Common.Assign(_ModuleAbr, ModuleAbr);
         _DB = GetDatabaseForModule(_ModuleAbr);
         if (_DB == null) {
           switch (OpenDatabaseCount()) {
             // This code executes only if open failed
-            case 1: { continue; }  // In this condition, _DB is still null, so loop until Databases[] allows open
+            case 1: { goto default; }  // The one open database is closed to make room, as with more
             case 0: { Debug.SignalError("Critical Error: Out of memory. Program shutting down"); break; }  // In this condition, _DB will never be non-null and loop execution will be unconditionally infinite
             default: {
                         if (!ACloseDatabaseAttempt) {
                           int Index = FindLeastUsedDatabaseIndex();
                           Database.Close(ref Databases[Index]);
+                        } else {
+                          goto case 0;
                         }
                         Common.GarbageCollect();
-                        // After the first close, later failures only collect memory and do not
-                        // close another database.
                         ACloseDatabaseAttempt = true; // on second attempt, give up, so we can signal an error above
                         break;
                       }

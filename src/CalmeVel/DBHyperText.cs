@@ -76,7 +76,7 @@ namespace CalmeVel
         /// wins in MultiMediaType.
         /// </summary>
         private readonly static System.String[] MediaFileTypes = new System.String[] {AVIVideo, JPeg, MPeg, MPeg3, WaveFile};
-        private readonly static TMedia[] MediaTypes = new TMedia[] { TMedia.mtVideo, TMedia.mtImage, TMedia.mtSound, TMedia.mtSound, TMedia.mtSound };
+        private readonly static TMedia[] MediaTypes = new TMedia[] { TMedia.mtVideo, TMedia.mtImage, TMedia.mtVideo, TMedia.mtSound, TMedia.mtSound };
         /// <summary>
         /// PrepareHypertextString deletes the space after each '/' so that a version marker such as
         /// "/ KJV" becomes one token.
@@ -113,9 +113,10 @@ namespace CalmeVel
           /// </summary>
           private static void AddVersesToVerseList(ref int[] Verses, int FromVerse, int ToVerse)
           {
-            // Reserves room for the whole range before any write, because ExpandVerseListArray may
-            // return a new array.
-            int I = ToVerse - FromVerse + 1;
+            // Reserves room for the whole range, and at least for FromVerse, before any write,
+            // because ExpandVerseListArray may return a new array. A range's start is added with
+            // ToVerse 0, which gives no size of its own.
+            int I = Math.Max(ToVerse - FromVerse + 1, 1);
             Verses = ExpandVerseListArray(Verses, I);
             if (Verses[Verses[0]] != FromVerse)
             {

@@ -104,20 +104,21 @@ namespace CalmeVel
             char Save;
 
             // Position 1 is masked with '*' so that no replacement below can match or change it.
-            // The original character is put back at the end. The token must hold at least two
-            // characters.
+            // The original character is put back at the end, where the mask then stands: a
+            // footnote marker at position 0 grows by one character and moves it. The token must
+            // hold at least two characters.
             Save = Token[1];
             Token[1] = '*';
 
             // Alternate code-page characters are first folded back to their plain ASCII forms, so
             // a single set of ASCII-to-typographic rules handles both spellings.
             Common.ReplaceString(Token, Ascii2Dash, AsciiDash);
-            // "--" must become a long dash before the single dash rule further down runs.
-            // Otherwise "--" would turn into two en dashes.
-            Common.ReplaceString(Token, AsciiLongDash, AnsiLongDash);
             // Backslash codes are replaced before quotes and dashes are converted. This way "\-"
             // becomes a code character and is never picked up as a dash.
             Token = BTFormatCodes(Token);
+            // "--" must become a long dash before the single dash rule further down runs.
+            // Otherwise "--" would turn into two en dashes.
+            Common.ReplaceString(Token, AsciiLongDash, AnsiLongDash);
             Common.ReplaceString(Token, Ascii2ClosingDoubleQuote, AsciiClosingDoubleQuote);
             Common.ReplaceString(Token, Ascii2OpeningDoubleQuote, AsciiOpeningDoubleQuote);
             Common.ReplaceString(Token, Ascii2ClosingQuote, AsciiClosingQuote);
@@ -151,7 +152,7 @@ namespace CalmeVel
                 Common.ReplaceString(Token, OldFootnoteBegin, NewFootnoteBegin);
                 Common.ReplaceString(Token, OldFootnoteEnd, NewFootnoteEnd);
             }
-            Token[1] = Save;
+            Token[Common.Pos('*', Token, 1)] = Save;
         }
 
         /// <summary>
