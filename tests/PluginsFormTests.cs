@@ -98,7 +98,15 @@ namespace Tests
         [Fact]
         public void Closing_KeepsTheTickedRowsPathsInOrder()
         {
+            GlobalMemory.getInstance().PluginsList.Clear();
             GlobalMemory.getInstance().PluginsList.Add("stale.rxp");
+            // A dialog opened for the first time shows the stored list, so closing it keeps it.
+            using (PluginsFrm Fresh = new PluginsFrm())
+            {
+                WhenModal(() => Fresh.Close());
+                Fresh.ShowDialog();
+            }
+            Assert.Equal(new[] { "stale.rxp" }, GlobalMemory.getInstance().PluginsList);
             int RowsAfterDelete = 0;
             InDialog(Dialog =>
             {

@@ -26,12 +26,17 @@ namespace Simple_Bible_Reader
 
         private void PluginsFrm_Load(object sender, EventArgs e)
         {
-            // Setting Checked runs the CheckedChanged handler only when the value changes.
+            // Setting Checked runs the CheckedChanged handler only when the value changes, so the
+            // grid follows the box here too.
             cbEnablePlugins.Checked = GlobalMemory.getInstance().EnablePlugins;
+            this.dgvPlugins.Enabled = cbEnablePlugins.Checked;
             if (ofd == null)
             {
                 this.ofd = new OpenFileDialog();
                 ofd.Filter = "Regex Plugin|*.rxp|All files|*.*";
+                // On the first opening the grid shows the stored list, which closing rebuilds.
+                foreach (string Plugin in GlobalMemory.getInstance().PluginsList)
+                    this.dgvPlugins.Rows.Add(true, Plugin);
             }
         }
         private void deletePluginToolStripMenuItem_Click(object sender, EventArgs e)
