@@ -665,10 +665,10 @@ namespace CalmeVel
       // built, so that the sbyte* constructor stops there, and is then put back. This writes into
       // the caller's buffer and needs one readable and writable byte past the text.
       int l = *p++;
-      byte t = p[l / 1];
-      p[l / 1] = 0;
+      byte t = p[l];
+      p[l] = 0;
       string R = new string((sbyte*)p);
-      p[l / 1] = t;
+      p[l] = t;
 
       return R;
     }
@@ -682,7 +682,6 @@ namespace CalmeVel
       byte* p
     )
     {
-      StringBuilder SB = SBU;
       // The length byte counts bytes, and each character is two bytes, low byte first (see
       // ToChar). Uses the shared SBU buffer, so it is not reentrant.
       SBU.Length = *p++ / 2;
@@ -1098,7 +1097,7 @@ namespace CalmeVel
     )
     {
       // Little-endian UTF-16 code unit: bytes 0x41 0x00 give 'A'.
-      return (char)((p[1] * 256 + *p));
+      return (char)(p[1] * 256 + *p);
     }
 
     public static unsafe int ToInt24(

@@ -98,7 +98,7 @@ namespace CalmeVel {
       set {
         _ModuleCode_.Length = 0;
         // The bias is added before writing, so this must stay symmetric with the getter above.
-        _ModuleCode_.Append((int)((byte)value + ModuleCodeBias));
+        _ModuleCode_.Append((byte)value + ModuleCodeBias);
         SetBibleIniItem(TBibleIni.ModuleCode, _ModuleCode_);
       }
     }
@@ -632,9 +632,7 @@ namespace CalmeVel {
           for (J = I - Span; J >= 0; J = J - Span) {
             SetBibleIniIndex(J);
             ModuleAbrGet(_ModuleAbr1); DBFontsMap.ToLocalLower(_ModuleAbr1);
-            {
-              int K = J + Span; SetBibleIniIndex(K);
-            }
+            SetBibleIniIndex(J + Span);
             ModuleAbrGet(_ModuleAbr2); DBFontsMap.ToLocalLower(_ModuleAbr2);
             // The inner loop stops at the first pair already in order. Equal abbreviations are
             // never swapped.

@@ -382,7 +382,7 @@ namespace CalmeVel
             // checked.
             for (int I = (SB.Length - 2); I >= 0; I--)
             {
-              if (SB[I] == SB[I + 1] && SB[I] == (char)' ')
+              if (SB[I] == SB[I + 1] && SB[I] == ' ')
               {
                 SB.Remove(I, 1);
               }

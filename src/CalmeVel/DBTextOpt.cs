@@ -345,7 +345,7 @@ namespace CalmeVel
                 int Max = Words.GetUpperBound(0);
                 while ((Max - Min) > 1)
                 {
-                    int Base = (Int32)((Max + Min) / 2);
+                    int Base = (Max + Min) / 2;
                     if (Common.Compare(Token, Words[Base]) >= 0)
                     {
                         Min = Base;
