@@ -333,12 +333,12 @@ namespace CalmeVel {
 
     static int FindLeastUsedDatabaseIndex() {
       int Index = -1;
-      int Temp = Int32.MaxValue;
+      int LeastUserCount = Int32.MaxValue;
       for (int I = Databases.GetLowerBound(0); I <= Databases.GetUpperBound(0); I++) {
         if (Databases[I] != null) {
           // The comparison is >=, so among equal user counts the last open database is chosen.
-          if (Temp >= Databases[I].UserCount) {
-            Temp = Databases[I].UserCount;
+          if (LeastUserCount >= Databases[I].UserCount) {
+            LeastUserCount = Databases[I].UserCount;
             Index = I;
           }
         }

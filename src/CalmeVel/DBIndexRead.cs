@@ -43,7 +43,7 @@ namespace CalmeVel
           ProcessIndexHeader(DBIndex);
         }
 
-        protected override void Dispose(bool Displosing)
+        protected override void Dispose(bool Disposing)
         {
             if (!Disposed)
             {

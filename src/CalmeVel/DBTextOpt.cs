@@ -268,7 +268,7 @@ namespace CalmeVel
 		/// <summary>
 		/// Dispose only releases the tables on the first call. Later calls only set Disposed again.
 		/// </summary>
-		protected override void Dispose(bool Displosing)
+		protected override void Dispose(bool Disposing)
 		{
             if (!Disposed)
             {
