@@ -209,7 +209,7 @@ namespace CalmeVel
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = ArrayMembers)]
             public byte[] CaseTables;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = ArrayMembers * 10)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = ArrayMembers * HotTokenSize)]
             public byte[] PascalStrings;
         }
 
@@ -224,7 +224,7 @@ namespace CalmeVel
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = ArrayMembers)]
             public byte[] CaseTables;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = ArrayMembers * 19)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = ArrayMembers * HotTokenSizeU)]
             public byte[] PascalUnicodeStrings;
         }
 
